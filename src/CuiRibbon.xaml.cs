@@ -22,6 +22,66 @@ namespace ZwRibbonControls
     /// </summary>
     public partial class CuiRibbon : UserControl,ZwRibbonBase.IRibbonUI,ZwRibbonBase.IZwWpfMsg
     {
+        #region Ribbon
+        public static ZwInteropWrapper wrapperObj = new ZwInteropWrapper();
+        public static ZwRibbonBase.IRibbonUI cuiRibbon = null;
+        private LinearGradientBrush m_ItemMouseOverBrush = new LinearGradientBrush();
+        private LinearGradientBrush m_ItemMouseOverBorder = new LinearGradientBrush();
+
+        public enum EnumRibbonMenuCmdID
+        {
+            EnumRibbonMenuCmdID_DocTitle
+        }
+
+        public enum EnumRibbonMsg
+        {
+            EnumRibbonMsg_SysMax,
+            EnumRibbonMsg_SysMin,
+            EnumRibbonMsg_SysClose
+        }
+
+        public CuiRibbon()
+        {
+            InitializeComponent();
+            InitBackground();
+            cuiRibbon = this;
+            ZwRibbonBase.ZwWpfHelp.m_MsgCenter.SubscribeMsg(this, ZwRibbonBase.MsgType.RibbonCollapsed);
+            ZwRibbonBase.ZwWpfHelp.m_MsgCenter.SubscribeMsg(this, ZwRibbonBase.MsgType.EXECUTECOMMAND);
+            ZwRibbonBase.ZwWpfHelp.m_MsgCenter.SubscribeMsg(this, ZwRibbonBase.MsgType.MenuMacroData);
+        }
+
+        public void SendMessage(object sender, object oTarget, ZwRibbonBase.MsgType nId, object wParam, object lParam)
+        {
+            ZwRibbonBase.ZwWpfHelp.m_MsgCenter.SendMessage(sender, oTarget, nId, wParam, lParam);
+        }
+
+        public void PostMessage(object sender, object oTarget, ZwRibbonBase.MsgType nId, object wParam, object lParam)
+        {
+            ZwRibbonBase.ZwWpfHelp.m_MsgCenter.PostMessage(sender, oTarget, nId, wParam, lParam);
+        }
+
+        /// <summary>
+        /// Collapses or expands the ribbon and reports the new state, runs a command chosen in the
+        /// application menu's search, and hands that search list the ribbon's macros.
+        /// </summary>
+        public void OnMessage(ZwRibbonBase.MsgType nId, object wParam, object lParam)
+        {
+            switch (nId)
+            {
+                case ZwRibbonBase.MsgType.RibbonCollapsed:
+                    Ribbon.IsMinimized = !Ribbon.IsMinimized;
+                    SendMessage(this, null, ZwRibbonBase.MsgType.RibbonCollapsedState, Ribbon.IsMinimized, null);
+                    break;
+                case ZwRibbonBase.MsgType.EXECUTECOMMAND:
+                    wrapperObj.ExecuteCommand(wParam as string, -1);
+                    break;
+                case ZwRibbonBase.MsgType.MenuMacroData:
+                    (wParam as ZwUCListMenuHelpSearch).Macros = Resources.MergedDictionaries[1]["ZwMenuMacros"] as ZwMenuMacro[];
+                    break;
+            }
+        }
+        #endregion
+
         #region LAYER
         /// <summary>
         /// Runs on every opening, so the selection handler is attached to the box here rather than
@@ -46,7 +106,7 @@ namespace ZwRibbonControls
         
         private void layer_DropDownClosed(object sender, EventArgs e)
         {
-            ZwSoft.ZwCAD.Internal.Utils.SetFocusToDwgView();
+            EvnoTec.ZaldeLix.Internal.Utils.SetFocusToDwgView();
         }
 
         /// <summary>
@@ -281,7 +341,7 @@ namespace ZwRibbonControls
         /// </summary>
         private void ID_QTUndo_Click(object sender,RoutedEventArgs e)
         {
-            ZWSoft.Controls.ZwRibbon.RibbonMenuItem item = sender as ZWSoft.Controls.ZwRibbon.RibbonMenuItem;
+            EvnoTec.Controls.ZwRibbon.RibbonMenuItem item = sender as EvnoTec.Controls.ZwRibbon.RibbonMenuItem;
             if(null != item)
             {
                 int count = (int)item.Tag;
@@ -293,7 +353,7 @@ namespace ZwRibbonControls
 
         private void ID_QTRedo_Click(object sender,RoutedEventArgs e)
         {
-            ZWSoft.Controls.ZwRibbon.RibbonMenuItem item = sender as ZWSoft.Controls.ZwRibbon.RibbonMenuItem;
+            EvnoTec.Controls.ZwRibbon.RibbonMenuItem item = sender as EvnoTec.Controls.ZwRibbon.RibbonMenuItem;
             if ( null != item )
             {
                 int count = (int)item.Tag;
@@ -310,10 +370,10 @@ namespace ZwRibbonControls
         /// </summary>
         private void ID_QTUndo_DropDownOpened(object sender, EventArgs e)
         {
-            ZWSoft.Controls.ZwRibbon.RibbonSplitButton undosb = sender as ZWSoft.Controls.ZwRibbon.RibbonSplitButton;
+            EvnoTec.Controls.ZwRibbon.RibbonSplitButton undosb = sender as EvnoTec.Controls.ZwRibbon.RibbonSplitButton;
             undosb.Items.Clear();
 
-            List<ZwSoft.ZwCAD.ApplicationServices.MgdUndoCommandInfo> history = RedoUndoNet.GetUndoHistory();
+            List<EvnoTec.ZaldeLix.ApplicationServices.MgdUndoCommandInfo> history = RedoUndoNet.GetUndoHistory();
             for (int i = 0; i < history.Count; ++i)
             {
                 ZwRibbonBase.CommandInfo command = new ZwRibbonBase.CommandInfo(history[i].globalName,history[i].localName,history[i].snapshotId);
@@ -327,10 +387,10 @@ namespace ZwRibbonControls
 
         private void ID_QTRedo_DropDownOpened(object sender, EventArgs e)
         {
-            ZWSoft.Controls.ZwRibbon.RibbonSplitButton redosb = sender as ZWSoft.Controls.ZwRibbon.RibbonSplitButton;
+            EvnoTec.Controls.ZwRibbon.RibbonSplitButton redosb = sender as EvnoTec.Controls.ZwRibbon.RibbonSplitButton;
             redosb.Items.Clear();
 
-            List<ZwSoft.ZwCAD.ApplicationServices.MgdUndoCommandInfo> history = RedoUndoNet.GetRedoHistory();
+            List<EvnoTec.ZaldeLix.ApplicationServices.MgdUndoCommandInfo> history = RedoUndoNet.GetRedoHistory();
             for (int i = 0; i < history.Count; ++i)
             {
                 ZwRibbonBase.CommandInfo command = new ZwRibbonBase.CommandInfo(history[i].globalName,history[i].localName,history[i].snapshotId);
@@ -348,7 +408,7 @@ namespace ZwRibbonControls
         /// </summary>
         private void RedoUndo_Loaded(object sender, RoutedEventArgs e)
         {
-            ZWSoft.Controls.ZwRibbon.RibbonSplitButton sb = sender as ZWSoft.Controls.ZwRibbon.RibbonSplitButton; 
+            EvnoTec.Controls.ZwRibbon.RibbonSplitButton sb = sender as EvnoTec.Controls.ZwRibbon.RibbonSplitButton; 
             System.Windows.Controls.Primitives.Popup popup = sb.Template.FindName("PART_Popup", sb) as System.Windows.Controls.Primitives.Popup;
             if (popup != null)
             {
@@ -358,7 +418,7 @@ namespace ZwRibbonControls
 
         private void Add2Redo(ZwRibbonBase.CommandInfo cmd, object sender,int redoIndex)
         {
-            ZWSoft.Controls.ZwRibbon.RibbonMenuItem item = new ZWSoft.Controls.ZwRibbon.RibbonMenuItem();
+            EvnoTec.Controls.ZwRibbon.RibbonMenuItem item = new EvnoTec.Controls.ZwRibbon.RibbonMenuItem();
             // The item style comes from the second merged resource dictionary by key. The order of
             // those dictionaries in the XAML must keep it at index 1.
             object style = this.Resources.MergedDictionaries[1]["RibbonMenuItem4RedoUndo"];
@@ -372,17 +432,17 @@ namespace ZwRibbonControls
             // An empty BitmapImage is a placeholder, so the tooltip exists and its opening event
             // fires. The real snapshot is only rendered on first hover. Items with snapshot id -1,
             // or with snapshots turned off, get no preview.
-            if (-1 != cmd.iSnapshotId && ZwSoft.ZwCAD.ApplicationServices.Utilities.IsUndoSnapshotOn())
+            if (-1 != cmd.iSnapshotId && EvnoTec.ZaldeLix.ApplicationServices.Utilities.IsUndoSnapshotOn())
             {
                 item.ToolTipImageSource = new BitmapImage();
                 item.ToolTipOpening += OnUndoItemTooltipOpening;
             }
-            (sender as ZWSoft.Controls.ZwRibbon.RibbonSplitButton).Items.Add(item);
+            (sender as EvnoTec.Controls.ZwRibbon.RibbonSplitButton).Items.Add(item);
         }
 
         private void Add2Undo(ZwRibbonBase.CommandInfo cmd, object sender, int undoIndex)
         {
-            ZWSoft.Controls.ZwRibbon.RibbonMenuItem item = new ZWSoft.Controls.ZwRibbon.RibbonMenuItem();
+            EvnoTec.Controls.ZwRibbon.RibbonMenuItem item = new EvnoTec.Controls.ZwRibbon.RibbonMenuItem();
             object style = this.Resources.MergedDictionaries[1]["RibbonMenuItem4RedoUndo"];
             item.OverridesDefaultStyle = true;
             item.Style = style as System.Windows.Style;
@@ -390,13 +450,13 @@ namespace ZwRibbonControls
             item.Click += ID_QTUndo_Click;
             item.Header = cmd;
             item.Tag = undoIndex;
-            if (-1 != cmd.iSnapshotId && ZwSoft.ZwCAD.ApplicationServices.Utilities.IsUndoSnapshotOn())
+            if (-1 != cmd.iSnapshotId && EvnoTec.ZaldeLix.ApplicationServices.Utilities.IsUndoSnapshotOn())
             {
                 item.ToolTipImageSource = new BitmapImage();
                 item.ToolTipOpening += OnUndoItemTooltipOpening;
             }
             item.Margin = new Thickness(1);
-            (sender as ZWSoft.Controls.ZwRibbon.RibbonSplitButton).Items.Add(item);
+            (sender as EvnoTec.Controls.ZwRibbon.RibbonSplitButton).Items.Add(item);
         }
 
         /// <summary>
@@ -405,7 +465,7 @@ namespace ZwRibbonControls
         /// </summary>
         private void OnUndoItemTooltipOpening(object obj, System.Windows.Controls.ToolTipEventArgs args)
         {
-            ZWSoft.Controls.ZwRibbon.RibbonMenuItem undoItem = obj as ZWSoft.Controls.ZwRibbon.RibbonMenuItem;
+            EvnoTec.Controls.ZwRibbon.RibbonMenuItem undoItem = obj as EvnoTec.Controls.ZwRibbon.RibbonMenuItem;
             ZwRibbonBase.CommandInfo cmdInfo = undoItem.Header as ZwRibbonBase.CommandInfo;
             if (null != undoItem.ToolTipImageSource
                 && typeof(System.Windows.Media.Imaging.BitmapImage) == undoItem.ToolTipImageSource.GetType()
@@ -416,7 +476,7 @@ namespace ZwRibbonControls
             System.Windows.Media.Imaging.BitmapImage image = new System.Windows.Media.Imaging.BitmapImage();
             // The host renders the snapshot at 480 x 300. A zero handle means no image is
             // available, and the placeholder stays.
-            IntPtr hBmp = ZwSoft.ZwCAD.ApplicationServices.Utilities.CreateUndoCommandSnapshot(cmdInfo.iSnapshotId, 480, 300);
+            IntPtr hBmp = EvnoTec.ZaldeLix.ApplicationServices.Utilities.CreateUndoCommandSnapshot(cmdInfo.iSnapshotId, 480, 300);
             if (IntPtr.Zero == hBmp)
             {
                 return;
@@ -432,7 +492,7 @@ namespace ZwRibbonControls
             image.StreamSource = ms;
             image.EndInit();
             undoItem.ToolTipImageSource = image;
-            ZwSoft.ZwCAD.ApplicationServices.Utilities.ReleaseUndoCommandSnapshot(hBmp);
+            EvnoTec.ZaldeLix.ApplicationServices.Utilities.ReleaseUndoCommandSnapshot(hBmp);
         }
 
         /// <summary>
@@ -442,10 +502,10 @@ namespace ZwRibbonControls
         /// </summary>
         private void item_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            int itemCount = Convert.ToInt32((sender as ZWSoft.Controls.ZwRibbon.RibbonMenuItem).Tag);
-            if ((sender as ZWSoft.Controls.ZwRibbon.RibbonMenuItem).IsHighlighted)
+            int itemCount = Convert.ToInt32((sender as EvnoTec.Controls.ZwRibbon.RibbonMenuItem).Tag);
+            if ((sender as EvnoTec.Controls.ZwRibbon.RibbonMenuItem).IsHighlighted)
             {
-                foreach (ZWSoft.Controls.ZwRibbon.RibbonMenuItem i in ((sender as ZWSoft.Controls.ZwRibbon.RibbonMenuItem).Parent as ZWSoft.Controls.ZwRibbon.RibbonSplitButton).Items)
+                foreach (EvnoTec.Controls.ZwRibbon.RibbonMenuItem i in ((sender as EvnoTec.Controls.ZwRibbon.RibbonMenuItem).Parent as EvnoTec.Controls.ZwRibbon.RibbonSplitButton).Items)
                 {
                     if (Convert.ToInt32(i.Tag) < itemCount)
                     {
@@ -607,7 +667,7 @@ namespace ZwRibbonControls
         /// </summary>
         private void tableStyle_DropDownClosed(object sender,EventArgs e)
         {
-            ZwSoft.ZwCAD.Internal.Utils.SetFocusToDwgView();
+            EvnoTec.ZaldeLix.Internal.Utils.SetFocusToDwgView();
             ZwComboBox cb = sender as ZwComboBox;
             cb.CanSendMsg = false;
             string curTableStyle = cb.SelectedItem as string;
@@ -737,7 +797,7 @@ namespace ZwRibbonControls
         /// </summary>
         private void mlStyleCom_DropDownClosed(object sender, EventArgs e)
         {
-            ZwSoft.ZwCAD.Internal.Utils.SetFocusToDwgView();
+            EvnoTec.ZaldeLix.Internal.Utils.SetFocusToDwgView();
             ZwComboBox cb = sender as ZwComboBox;
             cb.CanSendMsg = false;
             string curMlStyle = cb.SelectedItem as string;
@@ -812,7 +872,7 @@ namespace ZwRibbonControls
         }
         private void visualStyle_DropDownClosed(object sender, EventArgs e)
         {
-            ZwSoft.ZwCAD.Internal.Utils.SetFocusToDwgView();
+            EvnoTec.ZaldeLix.Internal.Utils.SetFocusToDwgView();
         }
         #endregion
 
@@ -845,7 +905,7 @@ namespace ZwRibbonControls
 
         private void UCScombo_DropDownClosed(object sender, EventArgs e)
         {
-            ZwSoft.ZwCAD.Internal.Utils.SetFocusToDwgView();
+            EvnoTec.ZaldeLix.Internal.Utils.SetFocusToDwgView();
             ZwComboBoxIcon cb = sender as ZwComboBoxIcon;
             ZwRibbonBase.UCSInfo preInfo = cb.SelectedItem as ZwRibbonBase.UCSInfo;
             cb.Items.Clear();

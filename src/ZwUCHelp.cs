@@ -11,18 +11,13 @@ using System.Windows;
 using System.Reflection;
 using System.Windows.Media.Imaging;
 
-using EvnoTec.ZaldeLix.Interop;
-using EvnoTec.ZaldeLix.Interop.Common;
-using EvnoTec.ZaldeLix.Customization;
 using EvnoTec.ZaldeLix.ApplicationServices;
 using EvnoTec.Controls.ZwRibbon;
 using System.Windows.Interop;
 using EvnoTec.ZaldeLix.Internal;
-using EvnoTec.ZaldeLix.Runtime;
 using System.Windows.Input;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
-using EvnoTec.ZaldeLix.Windows;
 using ZwRibbonBase;
 
 using System.Windows.Markup;
@@ -31,7 +26,7 @@ using WF = System.Windows.Forms;
 
 namespace ZwRibbonControls
 {
-    public class ZwUCHelp : ResourceDictionary, IZwWpfMsg
+    public partial class ZwUCHelp : ResourceDictionary, IZwWpfMsg
     {
         #region const
         public const string TABCTRL_CUSTOM = "Customize";
@@ -67,6 +62,7 @@ namespace ZwRibbonControls
         #region 移动窗体内容   改进
         public ZwUCHelp()
         {
+            InitializeComponent();
         }
 
         private void ImageLoaded(object sender, RoutedEventArgs e)
@@ -468,8 +464,21 @@ namespace ZwRibbonControls
             }
         }
 
+        /// <summary>
+        /// Skin 0 is black and 1 is silver: it becomes the ribbon's background, and the skin button
+        /// shows its image.
+        /// </summary>
         public void SetZALDELIXSkin(int SkinValue, object Sender)
         {
+            CuiRibbon oTab = CuiRibbon.cuiRibbon as CuiRibbon;
+            if (oTab != null && oTab.Ribbon != null)
+            {
+                oTab.Ribbon.Background = (1 == SkinValue) ? Brushes.Silver :
+                    new SolidColorBrush(Color.FromRgb(45, 45, 48));
+            }
+            (Sender as RibbonSplitButton).SmallImageSource = ZwWpfHelp.m_ResCenter.GetResource(
+                (1 == SkinValue) ? "ZWRC_SkinSilver" : "ZWRC_SkinBlack", EnumResourceType.Res_ImageSource,
+                new System.Drawing.Size(16, 16)) as ImageSource;
         }
         #endregion
 
@@ -589,10 +598,8 @@ namespace ZwRibbonControls
 
         private void CZwUIHelpSkin_ItemChangedEvent(Object sender, ZwWpfEventArgs e)
         {
-            // The type check comes before the null check, so a null e.Data throws here instead of
-            // reaching the null test below. e.Handle stops a second handler from opening or
-            // activating the same file again.
-            if (e.Data.GetType() != typeof(ZwFileInfo) || e.Handle)
+            // e.Handle stops a second handler from opening or activating the same file again.
+            if (e.Data == null || e.Data.GetType() != typeof(ZwFileInfo) || e.Handle)
             {
                 return;
             }
@@ -794,9 +801,7 @@ namespace ZwRibbonControls
                 //再读取当前 配置
                 string strMRUCountKey = strProfilesKey + @"\" + sCurrDataKey + @"\Config";
                 RegistryKey keyMRUCnt = microsoftKey.OpenSubKey(strMRUCountKey);
-                // A missing MRUFILECNT makes GetValue return null, and Convert.ToInt32(null) gives
-                // 0, so no recent files are listed in that case rather than the fallback of 9.
-                nMaxValue = Convert.ToInt32(keyMRUCnt.GetValue("MRUFILECNT"));
+                nMaxValue = Convert.ToInt32(keyMRUCnt.GetValue("MRUFILECNT", nMaxValue));
             }
             catch
             {
