@@ -489,6 +489,7 @@ namespace ZwRibbonControls
             System.IO.Stream ms = new System.IO.MemoryStream();
             bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
             image.BeginInit();
+            ms.Position = 0;
             image.StreamSource = ms;
             image.EndInit();
             undoItem.ToolTipImageSource = image;
