@@ -20,7 +20,19 @@ namespace ZwRibbonExample
             wnd.Height = 300;
             wnd.Content = new CuiRibbon();
             ZwWpfHelp.m_RibbonHasDoc = true;
-            wnd.Loaded += (sender, e) => ZwWpfHelp.m_MsgCenter.SendMessage(null, null, MsgType.ZW_CUI_MGD_INIT, null, null);
+            // Once the window is up: INIT, then what a host sends when a drawing becomes current.
+            MsgType[] arrInitMsgs = new MsgType[]
+            {
+                MsgType.ZW_CUI_MGD_INIT, MsgType.ZW_CUI_MGD_LAYER_VALUE_MSG, MsgType.ZW_CUI_MGD_TABLESTYLE_DEMANDLOAD_MSG,
+                MsgType.ZW_CUI_MGD_MLEADERSTYLE_DEMANDLOAD_MSG, MsgType.ZW_CUI_MGD_UCS_CHANGED, MsgType.ZW_CUI_MGD_FEE_CHANGED
+            };
+            wnd.Loaded += (sender, e) =>
+            {
+                foreach (MsgType nId in arrInitMsgs)
+                {
+                    ZwWpfHelp.m_MsgCenter.SendMessage(null, null, nId, null, null);
+                }
+            };
             app.Run(wnd);
         }
     }

@@ -1,6 +1,7 @@
-// Stand-in for the CAD host's interop layer, not the host: one drawing kept in memory, started as a
-// new drawing starts, changed by the Set*/Modify*/open calls; commands and ribbon messages sent to
-// the host are written to the console.
+// Stand-in for the CAD host's interop layer, not the host: one drawing kept in memory, started with
+// a few layers and styles in a paper-space layout, changed by the Set*/Modify*/open calls; commands
+// and ribbon messages sent to the host are written to the console, undo and redo move the histories,
+// and the ribbon's system messages act on the main window.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,12 +48,14 @@ namespace CppInteropWrapper
     {
         public static List<LayerInfo> m_Layers = new List<LayerInfo>
         {
-            new LayerInfo { LayerName = "0", bOn = true, LayerColor = Colors.White }
+            new LayerInfo { LayerName = "0", bOn = true, LayerColor = Colors.White },
+            new LayerInfo { LayerName = "Walls", bOn = true, LayerColor = Colors.Red },
+            new LayerInfo { LayerName = "Dimensions", bOn = true, LayerColor = Colors.Cyan }
         };
         public static string m_szCurLayer = "0";
         public static string m_szTextSize = "2.5";
-        public static ZwStyleTable m_TableStyles = new ZwStyleTable(1, "Standard");
-        public static ZwStyleTable m_MLeaderStyles = new ZwStyleTable(2, "Standard");
+        public static ZwStyleTable m_TableStyles = new ZwStyleTable(1, "Standard") { m_Styles = { { 3, "Schedule" } } };
+        public static ZwStyleTable m_MLeaderStyles = new ZwStyleTable(2, "Standard") { m_Styles = { { 4, "Callout" } } };
         public static List<ZwShadeModeComboInfo> m_VisualStyles = new List<ZwShadeModeComboInfo>
         {
             new ZwShadeModeComboInfo { szName = "2D Wireframe", ShadeModeCommand = "^C^C_vscurrent _2dwireframe" },
@@ -66,7 +69,7 @@ namespace CppInteropWrapper
         public static UCSInfo m_PreviousUcs = null;
         public static List<string> m_Docs = new List<string> { "Drawing1.dwg" };
         public static int m_nActiveDoc = 0;
-        public static int m_nTileMode = 1;
+        public static int m_nTileMode = 0;
         public static bool m_bHideDocHead = false;
         public static List<MgdUndoCommandInfo> m_Undo = new List<MgdUndoCommandInfo>();
         public static List<MgdUndoCommandInfo> m_Redo = new List<MgdUndoCommandInfo>();
@@ -79,13 +82,51 @@ namespace CppInteropWrapper
             m_Undo.Insert(0, new MgdUndoCommandInfo(szCommand.ToUpper(), szCommand, m_Undo.Count));
             m_Redo.Clear();
         }
+
+        /// <summary>
+        /// Moves the newest nSteps entries of one history onto the other, one by one, so the step
+        /// to take back next ends on top.
+        /// </summary>
+        public static void MoveSteps(List<MgdUndoCommandInfo> from, List<MgdUndoCommandInfo> to, int nSteps)
+        {
+            for (int i = 0; i < nSteps && from.Count > 0; i++)
+            {
+                to.Insert(0, from[0]);
+                from.RemoveAt(0);
+            }
+        }
     }
 
     public class ZwInteropWrapper
     {
+        private const string szUndoCmd = "^C^C_.undo ";
+        private const string szRedoCmd = "^C^C_.mredo ";
+
+        /// <summary>
+        /// Only undo and redo move the histories, and the drawing's state is not rolled back. An
+        /// empty command with id 0 is the ribbon's document-title item, which shows or hides the
+        /// title.
+        /// </summary>
         public void ExecuteCommand(string szCommand, int nCommandId)
         {
             Console.WriteLine("Command: {0} ({1})", szCommand, nCommandId);
+            if (null == szCommand)
+            {
+                return;
+            }
+            int nSteps;
+            if (szCommand.StartsWith(szUndoCmd) && int.TryParse(szCommand.Substring(szUndoCmd.Length), out nSteps))
+            {
+                ZwDrawing.MoveSteps(ZwDrawing.m_Undo, ZwDrawing.m_Redo, nSteps);
+            }
+            else if (szCommand.StartsWith(szRedoCmd) && int.TryParse(szCommand.Substring(szRedoCmd.Length), out nSteps))
+            {
+                ZwDrawing.MoveSteps(ZwDrawing.m_Redo, ZwDrawing.m_Undo, nSteps);
+            }
+            else if (0 == szCommand.Length && 0 == nCommandId)
+            {
+                ZwDrawing.m_bHideDocHead = !ZwDrawing.m_bHideDocHead;
+            }
         }
 
         public void ExecuteCommand(string szCommand, int nCommandId, int wParam, int lParam)
@@ -93,9 +134,30 @@ namespace CppInteropWrapper
             Console.WriteLine("Command: {0} ({1}, {2}, {3})", szCommand, nCommandId, wParam, lParam);
         }
 
+        /// <summary>
+        /// The ribbon's EnumRibbonMsg, acted on the main window: 0 maximizes or restores it, 1
+        /// minimizes it, 2 closes it.
+        /// </summary>
         public void SendRibbonMsg(int nMsg)
         {
             Console.WriteLine("Ribbon message: {0}", nMsg);
+            Window wnd = GetMainWindow();
+            if (null == wnd)
+            {
+                return;
+            }
+            switch (nMsg)
+            {
+                case 0:
+                    wnd.WindowState = (WindowState.Maximized == wnd.WindowState) ? WindowState.Normal : WindowState.Maximized;
+                    break;
+                case 1:
+                    wnd.WindowState = WindowState.Minimized;
+                    break;
+                case 2:
+                    wnd.Close();
+                    break;
+            }
         }
 
         /// <summary>
@@ -103,8 +165,13 @@ namespace CppInteropWrapper
         /// </summary>
         public int GetWindowState()
         {
-            Window wnd = null == Application.Current ? null : Application.Current.MainWindow;
+            Window wnd = GetMainWindow();
             return null == wnd ? 0 : (int)wnd.WindowState;
+        }
+
+        private static Window GetMainWindow()
+        {
+            return null == Application.Current ? null : Application.Current.MainWindow;
         }
 
         public bool openSpecificFile(string szFile)
