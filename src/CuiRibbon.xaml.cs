@@ -488,6 +488,7 @@ namespace ZwRibbonControls
             System.Drawing.Bitmap bmp = System.Drawing.Image.FromHbitmap(hBmp);
             System.IO.Stream ms = new System.IO.MemoryStream();
             bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            bmp.Dispose();
             image.BeginInit();
             ms.Position = 0;
             image.StreamSource = ms;
@@ -960,7 +961,7 @@ namespace ZwRibbonControls
             {
                 int nIndex = cb.Items.Add(i);
                 // Names are compared case-insensitively, and the first match wins.
-                if (-1 == nCurUcsIndex && 0 == string.Compare(curUcs.szUcsName, i.szUcsName, true))
+                if (-1 == nCurUcsIndex && null != curUcs && 0 == string.Compare(curUcs.szUcsName, i.szUcsName, true))
                 {
                     nCurUcsIndex = nIndex;
                 }

@@ -776,6 +776,7 @@ namespace ZwRibbonControls
                 nRecentNum++;
                 index++;
             }
+            key.Close();
             return values;
         }
         /// <summary>
@@ -798,10 +799,12 @@ namespace ZwRibbonControls
                 // The unnamed default value of the Profiles key holds the name of the current
                 // profile, and that name is used to build the Config path below.
                 string sCurrDataKey = key.GetValue("") as string;
+                key.Close();
                 //再读取当前 配置
                 string strMRUCountKey = strProfilesKey + @"\" + sCurrDataKey + @"\Config";
                 RegistryKey keyMRUCnt = microsoftKey.OpenSubKey(strMRUCountKey);
                 nMaxValue = Convert.ToInt32(keyMRUCnt.GetValue("MRUFILECNT", nMaxValue));
+                keyMRUCnt.Close();
             }
             catch
             {
