@@ -99,8 +99,8 @@ namespace ZwRibbonControls
             // With no selection the size is taken as 0. The "0.####" format keeps at most four
             // decimals and drops trailing zeros, so 2.5 becomes "2.5", 0.123456 becomes "0.1235"
             // and 3.0 becomes "3".
-            double lTextSize = fontSize.SelectedItem == null ? 0 :Convert.ToDouble(fontSize.SelectedItem);
-            string strTextSize = string.Format("{0:0.####}", lTextSize);
+            double dTextSize = fontSize.SelectedItem == null ? 0 :Convert.ToDouble(fontSize.SelectedItem);
+            string strTextSize = string.Format("{0:0.####}", dTextSize);
             FontSizeNet.SetDisplayTextSize(strTextSize);
         }
         

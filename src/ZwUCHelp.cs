@@ -399,18 +399,18 @@ namespace ZwRibbonControls
             if (sender == m_SysMenuBtn)
             {
                 Point pt = (sender as RibbonToggleButton).PointToScreen(new Point(0, (sender as RibbonToggleButton).ActualHeight));
-                int ax = (int)pt.Y;
-                ax = (ax<<16);
+                int nScreenPoint = (int)pt.Y;
+                nScreenPoint = (nScreenPoint<<16);
                 // The screen point is packed into one int with Y in the high 16 bits and X in the
                 // low 16 bits; for example a point at X=120, Y=40 gives (40 << 16) + 120 =
                 // 2621560. Masking X to 0xffff keeps a negative X on a secondary monitor from
                 // spilling into the Y half, but the Y half is not masked.
                 pt.X = (int)pt.X & 0xffff;
-                ax = ax + (int)pt.X;
+                nScreenPoint = nScreenPoint + (int)pt.X;
                 // The packed point goes in the last argument so the native side can open the main
                 // menu just under the button, since the point was taken at the button's
                 // bottom-left corner.
-                CuiRibbon.wrapperObj.ExecuteCommand("MainMenu", 0xe140, 0, ax);
+                CuiRibbon.wrapperObj.ExecuteCommand("MainMenu", 0xe140, 0, nScreenPoint);
             }
             else if ((sender is RibbonApplicationMenuItem) &&
                 ((sender as RibbonApplicationMenuItem).Parent == m_pSkinButton))
@@ -509,7 +509,7 @@ namespace ZwRibbonControls
         /// <param name="e"></param>
         private void Popup_Opened(object sender, EventArgs e)
         {
-            RecenteFileLoad();
+            RecentFileLoad();
             OpenFileLoad();
 
             // The popup is refilled on every open, then the Recent/Open toggle pair is restored
@@ -528,7 +528,7 @@ namespace ZwRibbonControls
         /// <summary>
         /// 加载最近使用的文档
         /// </summary>
-        private void RecenteFileLoad()
+        private void RecentFileLoad()
         {
             if (UserRecent == null)
             {
@@ -736,11 +736,11 @@ namespace ZwRibbonControls
         #region 函数
         private string[] GetRegistItemValues()
         {
-            RegistryKey microsoftKey = Registry.CurrentUser;
+            RegistryKey currentUserKey = Registry.CurrentUser;
             string profileName = EvnoTec.ZaldeLix.ApplicationServices.Utilities.getRegistryRootKey();
             profileName += "\\" + "Recent File List";
 
-            RegistryKey key = microsoftKey.OpenSubKey(profileName);
+            RegistryKey key = currentUserKey.OpenSubKey(profileName);
             if (key == null)
             {
                 return null;
@@ -757,7 +757,7 @@ namespace ZwRibbonControls
             {
                 // At most nMaxRecentNums paths are filled in. Value names that are skipped still
                 // advance index, so the returned array can hold null gaps and can be longer than
-                // the number of paths; RecenteFileLoad drops the null and empty entries.
+                // the number of paths; RecentFileLoad drops the null and empty entries.
                 if (nRecentNum >= nMaxRecentNums)
                 {
                     break;
@@ -794,15 +794,15 @@ namespace ZwRibbonControls
                 //首先读取当前Profiles
                 string sRootKey = EvnoTec.ZaldeLix.ApplicationServices.Utilities.getRegistryRootKey();
                 string strProfilesKey = sRootKey + @"\Profiles";
-                RegistryKey microsoftKey = Registry.CurrentUser;
-                RegistryKey key = microsoftKey.OpenSubKey(strProfilesKey);
+                RegistryKey currentUserKey = Registry.CurrentUser;
+                RegistryKey key = currentUserKey.OpenSubKey(strProfilesKey);
                 // The unnamed default value of the Profiles key holds the name of the current
                 // profile, and that name is used to build the Config path below.
                 string sCurrDataKey = key.GetValue("") as string;
                 key.Close();
                 //再读取当前 配置
                 string strMRUCountKey = strProfilesKey + @"\" + sCurrDataKey + @"\Config";
-                RegistryKey keyMRUCnt = microsoftKey.OpenSubKey(strMRUCountKey);
+                RegistryKey keyMRUCnt = currentUserKey.OpenSubKey(strMRUCountKey);
                 nMaxValue = Convert.ToInt32(keyMRUCnt.GetValue("MRUFILECNT", nMaxValue));
                 keyMRUCnt.Close();
             }
@@ -1072,12 +1072,12 @@ namespace ZwRibbonControls
             }
             ZwSysCommand cmd = new ZwSysCommand();
 
-            ZwMenuMacro pSlideObject = pBtnDlg.Tag as ZwMenuMacro;
-            if (pSlideObject == null)
+            ZwMenuMacro pMacro = pBtnDlg.Tag as ZwMenuMacro;
+            if (pMacro == null)
             {
                 return;
             }
-            cmd.CommandText = pSlideObject.Macro.Command;
+            cmd.CommandText = pMacro.Macro.Command;
             cmd.CommandID = -1;
 
             (pBtnDlg).Command = cmd;
@@ -1085,34 +1085,34 @@ namespace ZwRibbonControls
                 "ZWRC_DIALAUNCHER", EnumResourceType.Res_ImageSource,
                 12);
 
-            pBtnDlg.ToolTipTitle = pSlideObject.Macro.Name.sText;
-            pBtnDlg.ToolTipDescription = pSlideObject.Macro.HelpString.sText;
+            pBtnDlg.ToolTipTitle = pMacro.Macro.Name.sText;
+            pBtnDlg.ToolTipDescription = pMacro.Macro.HelpString.sText;
             pBtnDlg.ToolTipFooterTitle =
                 (ZwWpfHelp.m_ResCenter.GetResource("ID_RB1043",
                     EnumResourceType.Res_String)).ToString();
 
             // Extended tooltips are looked up by the UID in upper case, so the keys of
             // m_ExtendTooltips must be stored in upper case.
-            if (!string.IsNullOrEmpty(pSlideObject.UID))
+            if (!string.IsNullOrEmpty(pMacro.UID))
             {
                 if ((ZwWpfHelp.m_ExtendTooltips != null) &&
-                    (ZwWpfHelp.m_ExtendTooltips.Keys.Contains(pSlideObject.UID.ToUpper())))
+                    (ZwWpfHelp.m_ExtendTooltips.Keys.Contains(pMacro.UID.ToUpper())))
                 {
                     pBtnDlg.ToolTipFooterDescription =
                         (ZwWpfHelp.m_ResCenter.GetResource(ZwWpfHelp.m_ExtendTooltips[
-                        pSlideObject.UID.ToUpper()].sText, EnumResourceType.Res_String)).ToString();
+                        pMacro.UID.ToUpper()].sText, EnumResourceType.Res_String)).ToString();
 
                     if (!string.IsNullOrEmpty(ZwWpfHelp.m_ExtendTooltips[
-                        pSlideObject.UID.ToUpper()].sImageSource))
+                        pMacro.UID.ToUpper()].sImageSource))
                     {
-                        pBtnDlg.ToolTipFooterImageSource = GetImageFromFile2(
-                            ZwWpfHelp.m_ExtendTooltips[pSlideObject.UID.ToUpper()].sImageSource);
+                        pBtnDlg.ToolTipFooterImageSource = GetImageFromFile(
+                            ZwWpfHelp.m_ExtendTooltips[pMacro.UID.ToUpper()].sImageSource);
                     }
                 }
             }
         }
 
-        private ImageSource GetImageFromFile2(string sName)
+        private ImageSource GetImageFromFile(string sName)
         {
 
             BitmapImage image = null;
