@@ -416,7 +416,7 @@ namespace ZwRibbonControls
                 ((sender as RibbonApplicationMenuItem).Parent == m_pSkinButton))
             {
                 FrameworkElement fe = sender as FrameworkElement;
-                string name = (sender as FrameworkElement).Name;
+                string name = fe.Name;
                 RibbonSplitButton qSplitButton = (RibbonSplitButton)fe.Parent;
                 // Any skin item name other than "Black" or "Silver" falls back to skin 0, the same
                 // as Black.
@@ -1080,7 +1080,7 @@ namespace ZwRibbonControls
             cmd.CommandText = pMacro.Macro.Command;
             cmd.CommandID = -1;
 
-            (pBtnDlg).Command = cmd;
+            pBtnDlg.Command = cmd;
             pBtnDlg.SmallImageSource = ZwRibbonBase.ZwWpfHelp.m_ResCenter.GetImageResouce(
                 "ZWRC_DIALAUNCHER", EnumResourceType.Res_ImageSource,
                 12);
@@ -1116,12 +1116,11 @@ namespace ZwRibbonControls
         {
 
             BitmapImage image = null;
-            string s = sName;
             string loc = System.Reflection.Assembly.GetExecutingAssembly().Location;
             // The image is looked up in ExtendToolTips\Images next to this assembly. null is
             // returned when the file does not exist, which leaves the footer image unset.
             loc = loc.Substring(0, loc.LastIndexOf(@"\"));
-            loc = loc + @"\ExtendToolTips\Images\" + s;
+            loc = loc + @"\ExtendToolTips\Images\" + sName;
             if (File.Exists(loc))
             {
                 image = new BitmapImage(new Uri(loc, UriKind.Absolute));
